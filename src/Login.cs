@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class Login
+{
+    public bool error;
+    public string message;
+    public string token;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class Player
+{
+    public String userId;
+    public Single balance;
+}
