@@ -1,10 +1,7 @@
 // The start: does the engine's part. It builds in code the objects that scene 0 (login) and scene 1 (game screen)
 // hold, wired as the scenes wire them, runs the frames, and turns each line typed on standard input into what a
 // player does, printing after it what the screen shows. The server is the one that GAME_API points at.
-//   type <name> <text>   types into the field or text of that name (Username, Password, ResultDate, From, To),
-//                        shown or not
-//   press <name> [n]     presses the n-th button of that name (Login, Quit, Reconnect, Result, History, Refresh,
-//                        Details, Status, Close, OK)
+// The lines it takes are listed in the README.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -142,6 +139,8 @@ public static class Scenes
     public static string Text(GameObject g) =>
         g.GetComponent<TextMeshProUGUI>()?.text ?? g.GetComponent<Text>()?.text ?? g.GetComponent<InputField>()?.text ?? "";
 
+    public static string RowText(GameObject row) => string.Join(" | ", Under(row.transform).Select(Text).Where(s => s != ""));
+
     public static void Act(string line)
     {
         var words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -160,7 +159,7 @@ public static class Scenes
         if (!g.activeSelf) return;
         if (g.name == "Row")
         {
-            Console.WriteLine("  row: " + string.Join(" | ", Under(t).Select(Text).Where(s => s != "")));
+            Console.WriteLine("  row: " + RowText(g));
             return;
         }
         if (Text(g) != "") Console.WriteLine($"{g.name}: {Text(g)}");
