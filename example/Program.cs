@@ -146,10 +146,11 @@ public static class Scenes
         var words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
         bool press = words.FirstOrDefault() == "press";
         var target = words.Length < 2 ? null : Find(words[1], press && words.Length > 2 ? int.Parse(words[2]) : 1, !press);
+        string text = words.Length > 2 ? words[2] : "";
         if (target == null) Console.WriteLine("nothing to do: " + line);
         else if (press) target.GetComponent<Button>()?.onClick.Invoke();
-        else if (target.GetComponent<InputField>() is InputField field) field.text = words.Length > 2 ? words[2] : "";
-        else target.GetComponent<TextMeshProUGUI>().text = words.Length > 2 ? words[2] : "";
+        else if (target.GetComponent<InputField>() is InputField field) field.text = text;
+        else target.GetComponent<TextMeshProUGUI>().text = text;
     }
 
     // What the screen shows: the text of each shown object, a row of a table on one line.
@@ -162,7 +163,8 @@ public static class Scenes
             Console.WriteLine("  row: " + RowText(g));
             return;
         }
-        if (Text(g) != "") Console.WriteLine($"{g.name}: {Text(g)}");
+        string text = Text(g);
+        if (text != "") Console.WriteLine($"{g.name}: {text}");
         foreach (Transform child in t) Print(child);
     }
 }
