@@ -3,10 +3,10 @@ using UnityEngine;
 
 public class Config
 {
-    public static String webUrl = "http://game-portal.example";
-    public static String windowsUrl = "http://game-portal.example/downloads/game-client.exe";
-    public static String androidUrl = "http://game-portal.example/downloads/game-client.apk";
-    public static String api = "http://game-portal.example/api/";
+    public static String webUrl = "https://game-portal.example";
+    public static String windowsUrl = "https://game-portal.example/downloads/game-client.exe";
+    public static String androidUrl = "https://game-portal.example/downloads/game-client.apk";
+    public static String api = "https://game-portal.example/api/";
     public static Boolean debug = false;
     public static int requestTimeout = 4;
     public static int requestTimeoutExtended = 60;

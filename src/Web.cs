@@ -28,6 +28,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator UpdatePassword(string oPass, string nPass, System.Action<UnityWebRequest> callback)
@@ -43,6 +44,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator GetPanel(System.Action<UnityWebRequest> callback)
@@ -56,6 +58,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
 
@@ -70,6 +73,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator Bet(String data, System.Action<UnityWebRequest> callback)
@@ -85,6 +89,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator Claim(String barcode, System.Action<UnityWebRequest> callback)
@@ -103,6 +108,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator gameHistory(String from, String to, System.Action<UnityWebRequest> callback)
@@ -122,6 +128,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator result(String date, System.Action<UnityWebRequest> callback)
@@ -139,6 +146,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator resultUpdate(System.Action<UnityWebRequest> callback)
@@ -152,6 +160,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator CheckUpdate(System.Action<UnityWebRequest> callback)
@@ -163,6 +172,7 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 
     public IEnumerator CancelTicket(System.Action<UnityWebRequest> callback)
@@ -177,5 +187,6 @@ public class Web
         yield return www.Send();
 
         callback(www);
+        www.Dispose();
     }
 }

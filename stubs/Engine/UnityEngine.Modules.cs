@@ -14,7 +14,7 @@ namespace UnityEngine.Networking
         public string text { get; internal set; } = "";
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new() { Timeout = Timeout.InfiniteTimeSpan };
         readonly string url;
@@ -34,6 +34,9 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Post(string uri, WWWForm formData) => new(uri, formData);
 
         public AsyncOperation Send() => new() { task = Run() };
+
+        // The request holds no native buffers here; nothing to release.
+        public void Dispose() { }
 
         async Task Run()
         {
