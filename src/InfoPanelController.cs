@@ -110,8 +110,7 @@ public class InfoPanelController : MonoBehaviour
                 {
                     Transform resultTemp = Instantiate(resultTemplate.transform, resultContainer.transform);
                     resultTemp.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -687 * (i));
-                    String drawtime = (string)resultArray[i]["drawtime"];
-                    resultTemp.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = drawtime;
+                    resultTemp.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = resultArray[i]["drawtime"];
                     string[] numbers = resultArray[i]["numbers"].ToString().Trim('[').Trim(']').Split(',');
                     int maxNumber = 0;
 
@@ -125,7 +124,7 @@ public class InfoPanelController : MonoBehaviour
                                 int num = int.Parse(numbers[l]);
                                 if (num >= maxNumber && num <= (maxNumber + 99))
                                 {
-                                    bordernumbers += numbers[l].ToString().PadLeft(4, '0') + " ";
+                                    bordernumbers += numbers[l].PadLeft(4, '0') + " ";
                                 }
                             }
                             resultTemp.GetChild(1).GetChild(j).GetChild(k).GetChild(0).GetComponent<Text>().text = bordernumbers.TrimEnd();
@@ -196,19 +195,19 @@ public class InfoPanelController : MonoBehaviour
                 {
                     Transform temp = Instantiate(fetchHistoryTemplate.transform, fetchHistoryContainer.transform);
                     temp.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (-51 * (i)) + -70);
-                    temp.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = (string)ticketArray[i]["transaction_id"];//ticket number
-                    temp.GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = (string)ticketArray[i]["amount"];
+                    temp.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = ticketArray[i]["transaction_id"];//ticket number
+                    temp.GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = ticketArray[i]["amount"];
                     if (ticketArray[i]["type"] == "Already Claimed")
                     {
-                        temp.GetChild(2).GetChild(0).GetComponent<TextMeshProUGUI>().text = (string)ticketArray[i]["winAmount"];
+                        temp.GetChild(2).GetChild(0).GetComponent<TextMeshProUGUI>().text = ticketArray[i]["winAmount"];
                     }
                     else
                     {
                         temp.GetChild(2).GetChild(0).GetComponent<TextMeshProUGUI>().text = "-";
                     }
                     temp.GetChild(4).GetChild(0).GetComponent<TextMeshProUGUI>().text = (string)ticketArray[i]["date"] + " " + (string)ticketArray[i]["end_time"];
-                    temp.GetChild(5).GetChild(0).GetComponent<TextMeshProUGUI>().text = (string)ticketArray[i]["playDate"];
-                    temp.GetChild(6).GetChild(0).GetComponent<TextMeshProUGUI>().text = (string)ticketArray[i]["type"];
+                    temp.GetChild(5).GetChild(0).GetComponent<TextMeshProUGUI>().text = ticketArray[i]["playDate"];
+                    temp.GetChild(6).GetChild(0).GetComponent<TextMeshProUGUI>().text = ticketArray[i]["type"];
                     if (ticketArray[i]["type"] == "Already Claimed")
                     {
                         temp.GetChild(6).GetChild(0).GetComponent<TextMeshProUGUI>().color = new Color32(0, 255, 0, 255);
@@ -218,7 +217,7 @@ public class InfoPanelController : MonoBehaviour
                         temp.GetChild(6).GetChild(0).GetComponent<TextMeshProUGUI>().color = new Color32(255, 0, 0, 255);
                     }
 
-                    JSONArray currentTicket = ticketArray[i]["displayTicket"][0]["numbers"].AsArray; ;
+                    JSONArray currentTicket = ticketArray[i]["displayTicket"][0]["numbers"].AsArray;
                     temp.GetChild(3).GetChild(0).GetComponent<Button>().onClick.AddListener(() =>
                     {
                         details(currentTicket);
@@ -226,7 +225,7 @@ public class InfoPanelController : MonoBehaviour
 
                     if (ticketArray[i]["type"] == "Claim Ticket")
                     {
-                        String txnId = (string)ticketArray[i]["txnId"];
+                        String txnId = ticketArray[i]["txnId"];
                         temp.GetChild(6).GetChild(0).GetComponent<TextMeshProUGUI>().GetComponent<Button>().onClick.AddListener(() =>
                         {
                             claim(txnId);
@@ -335,7 +334,7 @@ public class InfoPanelController : MonoBehaviour
                 Transform temp = Instantiate(detailsTemplate.transform, detailsContainer.transform);
                 temp.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, (-70 * (i)) + -40);
                 temp.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = currentTicket[i]["digit"].ToString().PadLeft(4, '0');
-                temp.GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = (string)currentTicket[i]["quantity"];
+                temp.GetChild(1).GetChild(0).GetComponent<TextMeshProUGUI>().text = currentTicket[i]["quantity"];
                 temp.gameObject.AddComponent<TableRowOver>();
                 temp.gameObject.SetActive(true);
             }
@@ -367,7 +366,7 @@ public class InfoPanelController : MonoBehaviour
                 Debug.Log(www.downloadHandler.text);
             }
             JSONNode dashboard = JSON.Parse(www.downloadHandler.text);
-            OpenMessageBox((string)dashboard["msg"]);
+            OpenMessageBox(dashboard["msg"]);
             if (!dashboard["error"].AsBool)
             {
                 balanceText.text = dashboard["currentBalance"].ToString();

@@ -74,13 +74,13 @@ public class LoginController : MonoBehaviour
                 JSONNode output = JSON.Parse(www.downloadHandler.text);
                 if (output["error"] == false)
                 {
-                    PlayerPrefs.SetString("token", (string)output["token"]);
+                    PlayerPrefs.SetString("token", output["token"]);
                     PlayerPrefs.Save();
                     SceneManager.LoadScene(1);
                 }
                 else
                 {
-                    msg.text = (string)output["message"];
+                    msg.text = output["message"];
                 }
             }));
         }

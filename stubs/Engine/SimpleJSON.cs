@@ -29,7 +29,7 @@ namespace SimpleJSON
 
         public override string ToString() => node?.ToJsonString() ?? "";
 
-        public static explicit operator string(JSONNode d) => d?.Value;
+        public static implicit operator string(JSONNode d) => d?.Value;
         public static implicit operator JSONNode(KeyValuePair<string, JSONNode> aKeyValue) => aKeyValue.Value;
 
         public static bool operator ==(JSONNode a, object b) => b switch
