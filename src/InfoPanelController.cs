@@ -112,7 +112,7 @@ public class InfoPanelController : MonoBehaviour
                     resultTemp.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -687 * (i));
                     resultTemp.GetChild(0).GetChild(0).GetComponent<TextMeshProUGUI>().text = resultArray[i]["drawtime"];
                     string[] numbers = resultArray[i]["numbers"].ToString().Trim('[').Trim(']').Split(',');
-                    int maxNumber = 0;
+                    int minNumber = 0;
 
                     for (int j = 0; j < 10; j++)
                     {
@@ -122,13 +122,13 @@ public class InfoPanelController : MonoBehaviour
                             for (int l = 0; l < numbers.Length; l++)
                             {
                                 int num = int.Parse(numbers[l]);
-                                if (num >= maxNumber && num <= (maxNumber + 99))
+                                if (num >= minNumber && num <= (minNumber + 99))
                                 {
                                     bordernumbers += numbers[l].PadLeft(4, '0') + " ";
                                 }
                             }
                             resultTemp.GetChild(1).GetChild(j).GetChild(k).GetChild(0).GetComponent<Text>().text = bordernumbers.TrimEnd();
-                            maxNumber += 100;
+                            minNumber += 100;
                         }
                     }
                     resultTemp.gameObject.AddComponent<TableRowOver>();
