@@ -27,7 +27,7 @@ public class Blinker : MonoBehaviour
             for (float i = .5f; i >= 0; i -= Time.deltaTime)
             {
                 // set color with i * 2 as alpha
-                this.gameObject.transform.gameObject.GetComponent<Image>().color = new Color(255, 255, 255, i * 2);
+                this.gameObject.GetComponent<Image>().color = new Color(255, 255, 255, i * 2);
                 yield return null;
             }
         }
@@ -38,7 +38,7 @@ public class Blinker : MonoBehaviour
             for (float i = 0; i <= .5f; i += Time.deltaTime)
             {
                 // set color with i * 2 as alpha
-                this.gameObject.transform.gameObject.GetComponent<Image>().color = new Color(255, 255, 255, i * 2);
+                this.gameObject.GetComponent<Image>().color = new Color(255, 255, 255, i * 2);
                 yield return null;
             }
         }
