@@ -118,16 +118,16 @@ public class InfoPanelController : MonoBehaviour
                     {
                         for (int k = 0; k < 10; k++)
                         {
-                            string bordernumbers = "";
+                            string cellNumbers = "";
                             for (int l = 0; l < numbers.Length; l++)
                             {
                                 int num = int.Parse(numbers[l]);
                                 if (num >= minNumber && num <= (minNumber + 99))
                                 {
-                                    bordernumbers += numbers[l].PadLeft(4, '0') + " ";
+                                    cellNumbers += numbers[l].PadLeft(4, '0') + " ";
                                 }
                             }
-                            resultTemp.GetChild(1).GetChild(j).GetChild(k).GetChild(0).GetComponent<Text>().text = bordernumbers.TrimEnd();
+                            resultTemp.GetChild(1).GetChild(j).GetChild(k).GetChild(0).GetComponent<Text>().text = cellNumbers.TrimEnd();
                             minNumber += 100;
                         }
                     }
