@@ -272,13 +272,13 @@ public class InfoPanelController : MonoBehaviour
 
     private String[] SplitString(String stringToSplit)
     {
-        char[] delimiters = stringToSplit.ToCharArray();
+        char[] characters = stringToSplit.ToCharArray();
 
         List<String> temp = new List<String>();
         String str = "";
         Boolean open_quote = false;
         int counter = 0;
-        foreach (char s in delimiters)
+        foreach (char s in characters)
         {
             counter++;
             if (s == '"')
@@ -306,7 +306,7 @@ public class InfoPanelController : MonoBehaviour
                 str = "";
             }
             str = str.Replace('"', ' ').Trim();
-            if (counter == delimiters.Length)
+            if (counter == characters.Length)
             {
                 temp.Add(str);
                 str = "";
