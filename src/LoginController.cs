@@ -54,7 +54,7 @@ public class LoginController : MonoBehaviour
         if (!username.Equals("") && !password.Equals(""))
         {
             Web w = new Web();
-            StartCoroutine(w.Login(usernameInputField.text.Trim(), passwordInputField.text.Trim(), (UnityWebRequest www) =>
+            StartCoroutine(w.Login(username, password, (UnityWebRequest www) =>
             {
                 if (www.isNetworkError || www.responseCode != 200)
                 {
